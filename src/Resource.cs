@@ -25,7 +25,7 @@ namespace QuaroTec.NOP.UM
         #region Public static functions
         public static String GetResourceIdentityDescriptionID(int id)
         {
-            return ResourceIdentityDescriptionHelper.Prefix.ID + id;
+            return ResourceIdentityDescriptionHelper.Prefix.ID + id.ToString();
         }
 
         public static String GetResourceIdentityDescriptionName(String name)

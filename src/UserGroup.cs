@@ -194,7 +194,7 @@ namespace QuaroTec.NOP.UM
             // Ids are matched as text: Prefix.ID followed by the decimal id, e.g. 42 gives
             // Prefix.ID + "42". This is the same form Resource.GetResourceIdentityDescriptionID
             // builds.
-            return VerifyPermissionWithResourceIdentityDescription(right, resourceType, ResourceIdentityDescriptionHelper.Prefix.ID + resourceID);
+            return VerifyPermissionWithResourceIdentityDescription(right, resourceType, ResourceIdentityDescriptionHelper.Prefix.ID + resourceID.ToString());
         }
 
         public bool VerifyPermission(int right, int resourceType, String resourceName)
@@ -479,7 +479,7 @@ namespace QuaroTec.NOP.UM
 
         public bool VerifyPermission(int right, int resourceType, int resourceID)
         {
-            return VerifyPermissionWithResourceIdentityDescription(right, resourceType, ResourceIdentityDescriptionHelper.Prefix.ID + resourceID);
+            return VerifyPermissionWithResourceIdentityDescription(right, resourceType, ResourceIdentityDescriptionHelper.Prefix.ID + resourceID.ToString());
         }
 
         public bool VerifyPermission(int right, int resourceType, String resourceName)
