@@ -463,14 +463,11 @@ namespace QuaroTec.NOP.UM
         private List<UserGroup> userGroupChildren = new List<UserGroup>();
         /// <summary>
         /// Returns the user's direct groups followed by all their ancestor groups, each listed
-        /// once. Ancestors build up in userGroupParents, which this method does not clear.
-        /// GetUserOwnRoles clears it before calling.
+        /// once. Ancestors build up in userGroupParents, which this method clears first.
         /// </summary>
         public ReadOnlyCollection<UserGroup> GetUserBelongGroups(User user)
         {
-            // Only the children scratch list is reset here; the parent walk below relies on the
-            // caller's clear.
-            userGroupChildren.Clear();
+            userGroupParents.Clear();
             List<UserGroup> userBelongGroups = new List<UserGroup>();
             userBelongGroups.AddRange(user.BelongUserGroups);
             foreach (UserGroup group in user.BelongUserGroups)
@@ -495,6 +492,7 @@ namespace QuaroTec.NOP.UM
         {
             List<Role> userOwnRoles = new List<Role>();
             userOwnRoles.AddRange(user.OwnRoles);
+            ClearRoleParents();
             foreach (Role role in user.OwnRoles)
             {
                 // The shared parents list is never cleared between the roles in this loop, so each
@@ -508,8 +506,6 @@ namespace QuaroTec.NOP.UM
                     userOwnRoles.Add(r);
                 }
             }
-            // Must run before GetUserBelongGroups, because that method adds ancestors into this
-            // shared list without clearing it.
             userGroupParents.Clear();
             ReadOnlyCollection<UserGroup> bgs = GetUserBelongGroups(user);
             foreach (UserGroup roleGroup in bgs)
@@ -576,20 +572,22 @@ namespace QuaroTec.NOP.UM
             return userGroupChildren.AsReadOnly();
         }
         /// <summary>
-        /// This overload does not clear userGroupChildren. The result therefore also holds whatever
-        /// an earlier walk left in the list.
+        /// This overload clears userGroupChildren first, so the result holds only this group's
+        /// descendants.
         /// </summary>
         public ReadOnlyCollection<UserGroup> GetUserGroupChildren(int userGroupId)
         {
             UserGroup userGroup = GetUserGroupByID(userGroupId);
+            userGroupChildren.Clear();
             return GetUserGroupChildren(userGroup);
         }
         /// <summary>
-        /// Like the id overload, this one returns the shared list without clearing it first.
+        /// Like the id overload, this one clears the shared list first.
         /// </summary>
         public ReadOnlyCollection<UserGroup> GetUserGroupChildren(string userGroupName)
         {
             UserGroup userGroup = GetUserGroupByName(userGroupName);
+            userGroupChildren.Clear();
             return GetUserGroupChildren(userGroup);
         }
         /// <summary>

@@ -159,6 +159,29 @@ namespace QuaroTec.NOP.UM.Tests
         }
 
         [Fact]
+        public void QueriesDoNotKeepAnEarlierQuerysResult()
+        {
+            UserGroup root = new UserGroup(1, "root"), staff = new UserGroup(2, "staff"), dev = new UserGroup(3, "dev");
+            staff.Parents.Add(root);
+            dev.Parents.Add(staff);
+            Role a = new Role(1, "A"), b = new Role(2, "B"), c = new Role(3, "C"), d = new Role(4, "D");
+            a.OwnRoles.Add(b);
+            c.OwnRoles.Add(d);
+            User inRoot = new User(1, "inRoot"), ownsB = new User(2, "ownsB");
+            inRoot.BelongUserGroups.Add(root);
+            ownsB.OwnRoles.Add(b);
+            foreach (UserGroup g in new[] { root, staff, dev }) m.AddUserGroup(g);
+            foreach (Role r in new[] { a, b, c, d }) m.AddRole(r);
+
+            m.GetUserGroupChildren(1);
+            Assert.Equal(new[] { dev }, m.GetUserGroupChildren("staff"));
+            m.GetUserGroupParents(3);
+            Assert.Equal(new[] { root }, m.GetUserBelongGroups(inRoot));
+            m.GetRoleParents("D");
+            Assert.Equal(new[] { b, a }, m.GetUserOwnRoles(ownsB));
+        }
+
+        [Fact]
         public void NameListsTurnIntoDescriptionsAndBack()
         {
             m.AddUser(new User(1, "alice", "Alice A"));
