@@ -136,12 +136,12 @@ namespace QuaroTec.NOP.UM
                 while (parentResource != null && j < parentResourceIDs.Count)
                 {
                     result = false;
-                    if (resource is ResourceID && parentResourceIDs.Count > j && parentResourceIDs[j] > 0
+                    if (parentResource is ResourceID && parentResourceIDs.Count > j && parentResourceIDs[j] > 0
                         && parentResourceIDs[j] == ((ResourceID)parentResource).ID)
                     {
                         result = true;
                     }
-                    else if (resource is ResourceName && parentResourceNames.Count > j && parentResourceNames[j] != null
+                    else if (parentResource is ResourceName && parentResourceNames.Count > j && parentResourceNames[j] != null
                         && parentResourceNames[j] == parentResource.Name)
                     {
                         result = true;

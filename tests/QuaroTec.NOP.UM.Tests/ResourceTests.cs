@@ -74,6 +74,24 @@ namespace QuaroTec.NOP.UM.Tests
         }
 
         [Fact]
+        public void MixedParentChainIsFound()
+        {
+            ResourceName readme = new ResourceName("readme");
+            readme.Parent = new ResourceID(7, "p7");
+            ResourceTypeName doc = new ResourceTypeName(1, "doc", null);
+            doc.AddResource(readme);
+            Assert.Same(readme, doc.GetResourceByIDAndNames(new List<int> { 0, 7 }, new List<string> { "readme", null }));
+            Assert.Null(doc.GetResourceByIDAndNames(new List<int> { 0, 8 }, new List<string> { "readme", null }));
+
+            ResourceID page = new ResourceID(3, "p3");
+            page.Parent = new ResourceName("dir");
+            ResourceTypeID pages = new ResourceTypeID(2, "pages", null);
+            pages.AddResource(page);
+            Assert.Same(page, pages.GetResourceByIDAndNames(new List<int> { 3, 0 }, new List<string> { null, "dir" }));
+            Assert.Null(pages.GetResourceByIDAndNames(new List<int> { 3, 5 }, new List<string> { null, "other" }));
+        }
+
+        [Fact]
         public void ResourceTypeRegistry()
         {
             ResourceTypeID docs = new ResourceTypeID(10, "Document", null);
