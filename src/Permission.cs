@@ -168,16 +168,10 @@ namespace QuaroTec.NOP.UM
         public bool VerifyPermissionWithResourceIdentityDescription(int right, int resourceType, string resourceIdentityDescription)
 		{
             //1、检查资源类型
-            if (this.resourceType == ResourceTypeAll)
-            {
-                // A permission on ResourceTypeAll grants access before the right mask and identity
-                // are checked at all.
-                return true;
-            }
-			if (this.resourceType != resourceType)
+			if (this.resourceType != ResourceTypeAll && this.resourceType != resourceType)
 			{
-				// Type must match exactly; a request for ResourceTypeAll does not match a specific
-				// type here.
+				// Unless this permission is on ResourceTypeAll, the type must match exactly; a request
+				// for ResourceTypeAll does not match a specific type here.
 				return false;
 			}
 

@@ -58,6 +58,21 @@ namespace QuaroTec.NOP.UM.Tests
         }
 
         [Fact]
+        public void ResourceTypeAllStillChecksTheRight()
+        {
+            Permission anyType = new Permission(1, Permission.ResourceTypeAll, null);
+            Assert.True(anyType.VerifyPermission(1, 10, 5));
+            Assert.True(anyType.VerifyPermission(1, 20, "doc"));
+            Assert.False(anyType.VerifyPermission(2, 10, 5));
+            User alice = new User(1, "alice");
+            alice.OwnPermissions.Add(anyType);
+            m.AddUser(alice);
+            Assert.True(m.VerifyPermission("alice", 1, 30, 7));
+            Assert.False(m.VerifyPermission("alice", 2, 30, 7));
+            Assert.True(new Permission().VerifyPermission(6, 30, "doc"));
+        }
+
+        [Fact]
         public void AllPermissionsAreCollectedOnce()
         {
             Permission p1 = new Permission(1, 10, null), p2 = new Permission(2, 10, null);
