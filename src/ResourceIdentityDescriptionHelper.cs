@@ -300,8 +300,8 @@ namespace QuaroTec.NOP.UM
                 foreach (string singleID in singleIDs)
                 {
                     // The range dash is searched from the second character so a leading minus sign
-                    // on a negative start ID is not taken as the range dash.
-                    int indexRegion = singleID.IndexOf(IDRegionChar, 1);
+                    // on a negative start ID is not taken as the range dash; an empty item fails below.
+                    int indexRegion = singleID.Length > 0 ? singleID.IndexOf(IDRegionChar, 1) : -1;
                     string start = null;
                     string end = null;
                     // A trailing dash leaves start null, so "3-" fails validation.
@@ -360,7 +360,15 @@ namespace QuaroTec.NOP.UM
                 && multiOnePartResourceIdentityDescription[0] == Prefix.Regex)
             {
                 //multi里的name是正则表达式
-                return Regex.IsMatch(singleOnePartResourceIdentityDescription.Substring(1), multiOnePartResourceIdentityDescription.Substring(1));
+                // Validation lets an invalid pattern through, so it is taken as no match here.
+                try
+                {
+                    return Regex.IsMatch(singleOnePartResourceIdentityDescription.Substring(1), multiOnePartResourceIdentityDescription.Substring(1));
+                }
+                catch (System.ArgumentException)
+                {
+                    return false;
+                }
             }
             return false;
         }

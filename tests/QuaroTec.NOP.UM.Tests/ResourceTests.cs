@@ -38,6 +38,8 @@ namespace QuaroTec.NOP.UM.Tests
             Assert.False(H.VerifyMultiResourceIdentityDescription("~a"));
             Assert.False(H.VerifyMultiResourceIdentityDescription("doc"));
             Assert.False(H.VerifyResourceIdentityDescription("~2", "~1$~2"));
+            Assert.False(H.VerifyMultiResourceIdentityDescription("~1,"));
+            Assert.False(H.VerifyResourceIdentityDescription("#doc", "^["));
             Assert.Null(new Permission(1, 10, "~3-").ResourceIdentityDescription);
         }
 
