@@ -146,7 +146,10 @@ namespace QuaroTec.NOP.UM
                 {
                     resourceTypes.Remove(resourceType);
                     idResourceTypeMap.Remove(resourceType.ID);
-                    nameResourceTypeMap.Remove(resourceType.Name);
+                    if (nameResourceTypeMap.ContainsKey(resourceType.Name) && nameResourceTypeMap[resourceType.Name] == resourceType)
+                    {
+                        nameResourceTypeMap.Remove(resourceType.Name);
+                    }
                 }
                 else
                 {

@@ -249,10 +249,14 @@ namespace QuaroTec.NOP.UM
                         return;
                     }
                     // The maps are cleared by key after the list. If a different user had taken
-                    // this ID or Name, that user's map entry is removed too.
+                    // this ID, that user's ID entry is removed too; the Name entry goes only if it
+                    // still points to this user.
                     users.Remove(user);
                     idUserMap.Remove(user.ID);
-                    nameUserMap.Remove(user.Name);
+                    if (nameUserMap.ContainsKey(user.Name) && nameUserMap[user.Name] == user)
+                    {
+                        nameUserMap.Remove(user.Name);
+                    }
                     onUserRemoved(new ManagedObjectEventArgs<User>(user, null));
                 }
                 else
@@ -431,7 +435,10 @@ namespace QuaroTec.NOP.UM
                     }
                     userGroups.Remove(userGroup);
                     idUserGroupMap.Remove(userGroup.ID);
-                    nameUserGroupMap.Remove(userGroup.Name);
+                    if (nameUserGroupMap.ContainsKey(userGroup.Name) && nameUserGroupMap[userGroup.Name] == userGroup)
+                    {
+                        nameUserGroupMap.Remove(userGroup.Name);
+                    }
                     onUserGroupRemoved(new ManagedObjectEventArgs<UserGroup>(userGroup, null));
                 }
                 else
@@ -1011,7 +1018,10 @@ namespace QuaroTec.NOP.UM
                     }
                     roles.Remove(role);
                     idRoleMap.Remove(role.ID);
-                    nameRoleMap.Remove(role.Name);
+                    if (nameRoleMap.ContainsKey(role.Name) && nameRoleMap[role.Name] == role)
+                    {
+                        nameRoleMap.Remove(role.Name);
+                    }
                     onRoleRemoved(new ManagedObjectEventArgs<Role>(role, null));
                 }
                 else

@@ -110,6 +110,11 @@ namespace QuaroTec.NOP.UM.Tests
             rm.AddResourceType(docs);
             rm.RemoveResourceType(10);
             Assert.Equal(0, rm.GetResourceTypeCount());
+            ResourceTypeName first = new ResourceTypeName(20, "Same", null), second = new ResourceTypeName(21, "Same", null);
+            rm.AddResourceType(first);
+            rm.AddResourceType(second);
+            rm.RemoveResourceType(first);
+            Assert.Same(second, rm.GetResourceTypeByName("Same"));
         }
     }
 }

@@ -36,6 +36,12 @@ namespace QuaroTec.NOP.UM.Tests
                 Assert.Equal(new[] { "alice" }, removed);
                 m.RemoveUser("alice2");
                 Assert.Empty(m.Users);
+                User bob = new User(3, "bob"), otherBob = new User(4, "bob");
+                m.AddUser(bob);
+                m.AddUser(otherBob);
+                m.RemoveUser(bob);
+                Assert.Same(otherBob, m.GetUserByName("bob"));
+                m.RemoveUser(otherBob);
 
                 UserGroup staff = new UserGroup(1, "staff");
                 Assert.True(m.AddUserGroup(staff));
