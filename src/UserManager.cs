@@ -550,13 +550,21 @@ namespace QuaroTec.NOP.UM
         {
             UserGroup userGroup = GetUserGroupByID(userGroupId);
             userGroupParents.Clear();
-            return GetUserGroupParents(userGroup);
+            if (null != userGroup)
+            {
+                return GetUserGroupParents(userGroup);
+            }
+            return new List<UserGroup>().AsReadOnly();
         }
         public ReadOnlyCollection<UserGroup> GetuserGroupParent(string userGroupName)
         {
             UserGroup userGroup = GetUserGroupByName(userGroupName);
             userGroupParents.Clear();
-            return GetUserGroupParents(userGroup);
+            if (null != userGroup)
+            {
+                return GetUserGroupParents(userGroup);
+            }
+            return new List<UserGroup>().AsReadOnly();
         }
         /// <summary>
         /// Finds every group that lists the given group among its Parents, and their descendants

@@ -127,6 +127,8 @@ namespace QuaroTec.NOP.UM.Tests
 
             Assert.Equal(new[] { staff, root }, m.GetUserGroupParents(3));
             Assert.Equal(new[] { staff, root }, m.GetuserGroupParent("dev"));
+            Assert.Empty(m.GetUserGroupParents(99));
+            Assert.Empty(m.GetuserGroupParent("none"));
             Assert.Equal(new[] { staff, dev }, m.GetUserGroupChildren(1));
             Assert.Equal(new[] { staff, dev }, m.GetUserGroupChildren("root"));
             Assert.Equal(new[] { u }, m.GetUserGroupOwnUsers(1));
