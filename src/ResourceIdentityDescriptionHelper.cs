@@ -300,7 +300,8 @@ namespace QuaroTec.NOP.UM
                 foreach (string singleID in singleIDs)
                 {
                     // The range dash is searched from the second character so a leading minus sign
-                    // on a negative start ID is not taken as the range dash; an empty item fails below.
+                    // on a negative start ID is not taken as the range dash. An empty item is not
+                    // searched and fails the parse below.
                     int indexRegion = singleID.Length > 0 ? singleID.IndexOf(IDRegionChar, 1) : -1;
                     string start = null;
                     string end = null;
