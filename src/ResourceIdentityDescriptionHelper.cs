@@ -3,7 +3,6 @@ namespace QuaroTec.NOP.UM
     using System.Collections.Generic;
     using System.Text.RegularExpressions;
     using Chris.Util;
-    using QuaroTec.NOP.UM;
 
     /// <summary>
     /// 资源标识描说助手器

@@ -1,5 +1,4 @@
 using Chris.Util;
-using System.Data.SqlClient;
 
 namespace QuaroTec.NOP.UM
 {
