@@ -18,9 +18,9 @@ namespace QuaroTec.NOP.UM
 
         #region 成员
         /// <summary>
-        /// -1 has every bit set, so VerifyRight succeeds for any requested mask.
+        /// RightAll has every bit set, so VerifyRight succeeds for any requested mask.
         /// </summary>
-        private int right = -1;
+        private int right = RightAll;
         private int resourceType = ResourceTypeAll;
         private string resourceIdentityDescription = null;
 		private object tag = null;
