@@ -294,10 +294,10 @@ namespace QuaroTec.NOP.UM
                 string result = "";
                 string[] userNames = userNameString.Split(splitChar);
                 bool first = true;
-                foreach (string userNameString2 in userNames)
+                foreach (string userName in userNames)
                 {
-                    string userNameDesc = userNameString2.Trim();
-                    User user = GetInstance().GetUserByName(userNameString2.Trim());
+                    string userNameDesc = userName.Trim();
+                    User user = GetInstance().GetUserByName(userName.Trim());
                     if (null != user)
                     {
                         userNameDesc = user.GetNameDescription();
@@ -332,13 +332,13 @@ namespace QuaroTec.NOP.UM
                 // The count is read once before the loop. That is enough because the loop does not
                 // change the user list.
                 int userCount = instance.GetUserCount();
-                foreach (string userNameDescriptionString2 in userNameDescriptions)
+                foreach (string userNameDescription in userNameDescriptions)
                 {
-                    string userName = userNameDescriptionString2.Trim();
+                    string userName = userNameDescription.Trim();
                     for (int i = 0; i < userCount; ++i)
                     {
                         User user = instance.GetUserByIndex(i);
-                        if (null != user && user.GetNameDescription() == userNameDescriptionString2.Trim())
+                        if (null != user && user.GetNameDescription() == userNameDescription.Trim())
                         {
                             userName = user.Name;
                             break;
@@ -611,7 +611,7 @@ namespace QuaroTec.NOP.UM
         /// </summary>
         public ReadOnlyCollection<User> GetUserGroupOwnUsers(UserGroup group)
         {
-            List<User> UserGroupOwnUsers = new List<User>();
+            List<User> userGroupOwnUsers = new List<User>();
             if (null != group)
             {
                 ReadOnlyCollection<User> users = Users;
@@ -628,15 +628,15 @@ namespace QuaroTec.NOP.UM
                     {
                         if (user.BelongUserGroups.Contains(userGroup))
                         {
-                            if (!UserGroupOwnUsers.Contains(user))
+                            if (!userGroupOwnUsers.Contains(user))
                             {
-                                UserGroupOwnUsers.Add(user);
+                                userGroupOwnUsers.Add(user);
                             }
                         }
                     }
                 }
             }
-            return UserGroupOwnUsers.AsReadOnly();
+            return userGroupOwnUsers.AsReadOnly();
         }
         public ReadOnlyCollection<User> GetUserGroupOwnUsers(int groupId)
         {
@@ -728,15 +728,15 @@ namespace QuaroTec.NOP.UM
         /// </summary>
         public ReadOnlyCollection<Role> GetRoleParents(Role role)
         {
-            foreach (Role child in Roles)
+            foreach (Role parent in Roles)
             {
-                if (child.OwnRoles.Contains(role))
+                if (parent.OwnRoles.Contains(role))
                 {
-                    if (!parents.Contains(child))
+                    if (!parents.Contains(parent))
                     {
-                        parents.Add(child);
+                        parents.Add(parent);
                     }
-                    GetRoleParents(child);
+                    GetRoleParents(parent);
                 }
             }
             return parents.AsReadOnly();
@@ -835,11 +835,11 @@ namespace QuaroTec.NOP.UM
             List<Role> roles = new List<Role>();
             roles.AddRange(cs);
             roles.Add(role);
-            foreach (Role role2 in roles)
+            foreach (Role heldRole in roles)
             {
                 foreach (User current in users)
                 {
-                    if (current.OwnRoles.Contains(role2))
+                    if (current.OwnRoles.Contains(heldRole))
                     {
                         if (!roleOwnUsers.Contains(current))
                         {
@@ -855,10 +855,10 @@ namespace QuaroTec.NOP.UM
             {
                 foreach (UserGroup group in groups)
                 {
-                    ReadOnlyCollection<User> users3 = GetInstance().Users;
-                    if (null != users3)
+                    ReadOnlyCollection<User> allUsers = GetInstance().Users;
+                    if (null != allUsers)
                     {
-                        foreach (User user in users3)
+                        foreach (User user in allUsers)
                         {
                             if (user.BelongUserGroups.Contains(group))
                             {
@@ -898,41 +898,41 @@ namespace QuaroTec.NOP.UM
         /// </summary>
         public ReadOnlyCollection<UserGroup> GetRoleBelongUserGroups(Role role)
         {
-            List<UserGroup> userGroupBelongUserGroups = new List<UserGroup>();
+            List<UserGroup> roleBelongUserGroups = new List<UserGroup>();
             ReadOnlyCollection<UserGroup> userGroups = UserGroups;
             foreach (UserGroup userGroup in userGroups)
             {
                 if (userGroup.OwnRoles.Contains(role))
                 {
-                    if (!userGroupBelongUserGroups.Contains(userGroup))
+                    if (!roleBelongUserGroups.Contains(userGroup))
                     {
-                        userGroupBelongUserGroups.Add(userGroup);
+                        roleBelongUserGroups.Add(userGroup);
                         // Both shared scratch lists are cleared before each walk, so groups found
                         // for one owning group do not leak into the next.
                         userGroupParents.Clear();
                         ReadOnlyCollection<UserGroup> groups = GetUserGroupParents(userGroup);
-                        foreach (UserGroup current2 in groups)
+                        foreach (UserGroup parentGroup in groups)
                         {
-                            if (!userGroupBelongUserGroups.Contains(current2))
+                            if (!roleBelongUserGroups.Contains(parentGroup))
                             {
-                                userGroupBelongUserGroups.Add(current2);
+                                roleBelongUserGroups.Add(parentGroup);
                             }
                         }
                         userGroupChildren.Clear();
                         ReadOnlyCollection<UserGroup> cs = GetUserGroupChildren(userGroup);
-                        foreach (UserGroup current3 in cs)
+                        foreach (UserGroup childGroup in cs)
                         {
-                            if (!userGroupBelongUserGroups.Contains(current3))
+                            if (!roleBelongUserGroups.Contains(childGroup))
                             {
-                                userGroupBelongUserGroups.Add(current3);
+                                roleBelongUserGroups.Add(childGroup);
                             }
                         }
                     }
                 }
             }
-            return userGroupBelongUserGroups.AsReadOnly();
+            return roleBelongUserGroups.AsReadOnly();
         }
-        internal ReadOnlyCollection<UserGroup> GetBelongUserGroups(int roleId)
+        internal ReadOnlyCollection<UserGroup> GetRoleBelongUserGroups(int roleId)
         {
             Role role = GetRoleByID(roleId);
             if (null != role)
