@@ -328,7 +328,6 @@ namespace QuaroTec.NOP.UM
                 string result = "";
                 string[] userNameDescriptions = userNameDescriptionString.Split(splitChar);
                 bool first = true;
-                UserManager instance = GetInstance();
                 // The count is read once before the loop. That is enough because the loop does not
                 // change the user list.
                 int userCount = instance.GetUserCount();
@@ -620,9 +619,7 @@ namespace QuaroTec.NOP.UM
                 List<UserGroup> groups = new List<UserGroup>();
                 groups.AddRange(cs);
                 groups.Add(group);
-                // Copying into an ArrayList gives a snapshot to loop over. The list of groups is
-                // not changed inside the loop.
-                foreach (UserGroup userGroup in new System.Collections.ArrayList(groups))
+                foreach (UserGroup userGroup in groups)
                 {
                     foreach (User user in users)
                     {
