@@ -307,12 +307,12 @@ namespace QuaroTec.NOP.UM
                     // A trailing dash leaves start null, so "3-" fails validation.
                     if (indexRegion < 0)
                     {
-                        start = (singleID);
+                        start = singleID;
                     }
                     else if (indexRegion < singleID.Length - 1)
                     {
-                        start = (singleID.Substring(0, indexRegion).Trim());
-                        end = (singleID.Substring(indexRegion + 1).Trim());
+                        start = singleID.Substring(0, indexRegion).Trim();
+                        end = singleID.Substring(indexRegion + 1).Trim();
                     }
 
                     if (!(start != null && int.TryParse(start, out id) && (end == null || int.TryParse(end, out id))))
